@@ -124,7 +124,7 @@ namespace DALDARIO.UI.Tests
             Assert.True(secondView.activeSelf);
             Assert.True(otherDefault.activeSelf && otherSecond.activeSelf);
 
-            reset.onClick.Invoke();
+            reset.Click();
             Assert.True(defaultView.activeSelf);
             Assert.False(secondView.activeSelf);
         }
