@@ -49,12 +49,6 @@ namespace DALDARIO.UI.Tests
                 return mapping;
             }
 
-            public void Start()
-            {
-                root.SetActive(true);
-                PlayerLoop.Frame();
-            }
-
             /// <summary>X, Info and Back as a player sees them.</summary>
             public bool[] Buttons() => new[] { Visible(close.gameObject), Visible(info.gameObject), Visible(back.gameObject) };
         }
@@ -73,7 +67,7 @@ namespace DALDARIO.UI.Tests
             InfoScene scene = new InfoScene(mode);
             PanelChatMapping panel = scene.Panel("Agent");
             ChatSequenceController chat = panel.chatSequenceController;
-            scene.Start();
+            Scene.Start(scene.root);
             Assert.Equal(new[] { true, true, false }, scene.Buttons());
             Assert.False(Visible(panel.infoContentRoots[0]));
             PlayerLoop.Advance(1f);
@@ -109,7 +103,7 @@ namespace DALDARIO.UI.Tests
             PanelChatMapping visible = scene.Panel("Visible");
             inactive.panelRoot.SetActive(false);
             faded.panelRoot.AddComponent<CanvasGroup>().alpha = 0f;
-            scene.Start();
+            Scene.Start(scene.root);
 
             scene.info.Click();
             Assert.False(visible.chatSequenceController.IsRunning);
@@ -123,7 +117,7 @@ namespace DALDARIO.UI.Tests
         {
             InfoScene scene = new InfoScene(HideMode.CanvasGroup);
             PanelChatMapping panel = scene.Panel("Agent");
-            scene.Start();
+            Scene.Start(scene.root);
             panel.panelRoot.SetActive(false);
             scene.info.Click();
             Assert.False(scene.controller.IsInfoOpen);
@@ -152,7 +146,7 @@ namespace DALDARIO.UI.Tests
             ChatSequenceController visible = scene.Panel("Visible").chatSequenceController;
             PanelChatMapping faded = scene.Panel("Faded");
             faded.panelRoot.AddComponent<CanvasGroup>().alpha = 0f;
-            scene.Start();
+            Scene.Start(scene.root);
 
             scene.controller.PauseChat();
             Assert.False(visible.IsRunning);

@@ -36,19 +36,13 @@ namespace DALDARIO.UI.Tests
                 panel.closeChatButton = closeButton;
                 panel.objectsToActivateOnChatOpen = new List<GameObject> { agent, closeButton.gameObject };
             }
-
-            public void Start()
-            {
-                root.SetActive(true);
-                PlayerLoop.Frame();
-            }
         }
 
         [Fact]
         public void ChatButton_OpensChatAndPlaysIt()
         {
             ChatScene scene = new ChatScene(0f, 1f, 1f);
-            scene.Start();
+            Scene.Start(scene.root);
             Assert.False(scene.agent.activeSelf);
             Assert.False(scene.chat.gameObject.activeSelf);
 
@@ -69,7 +63,7 @@ namespace DALDARIO.UI.Tests
         public void CloseButton_ClosesChat_SecondCloseOrOpenChangesNothing()
         {
             ChatScene scene = new ChatScene(0f, 1f, 1f);
-            scene.Start();
+            Scene.Start(scene.root);
             scene.chatButton.Click();
             PlayerLoop.Advance(1f);
             scene.panel.OnStartChatButtonPressed();
@@ -97,7 +91,7 @@ namespace DALDARIO.UI.Tests
             {
                 scene.panel.autoHideChatAfterSequence = true;
                 scene.panel.autoHideDelay = 1f;
-                scene.Start();
+                Scene.Start(scene.root);
             }
             longChat.chatButton.Click();
             shortChat.chatButton.Click();
@@ -117,7 +111,7 @@ namespace DALDARIO.UI.Tests
         public void ResetChat_HidesShownMessagesAndFreesChatButton()
         {
             ChatScene scene = new ChatScene(0f, 1f, 1f);
-            scene.Start();
+            Scene.Start(scene.root);
             scene.chatButton.Click();
             PlayerLoop.Advance(1f);
 
@@ -134,7 +128,7 @@ namespace DALDARIO.UI.Tests
             ChatScene scene = new ChatScene(0f, 1f, 1f);
             GameObject plain = Scene.Child("Plain", scene.agent);
             scene.panel.chatSequenceObject = plain;
-            scene.Start();
+            Scene.Start(scene.root);
 
             scene.chatButton.Click();
             Assert.True(scene.home.activeSelf);

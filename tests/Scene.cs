@@ -28,6 +28,13 @@ namespace DALDARIO.UI.Tests
             return child;
         }
 
+        /// <summary>Activates the scene and runs one frame, so that the scripts' Start has run.</summary>
+        public static void Start(GameObject root)
+        {
+            root.SetActive(true);
+            PlayerLoop.Frame();
+        }
+
         /// <summary>A chat object with its message children and the given delay list.</summary>
         public static ChatSequenceController Chat(GameObject parent, int messageCount, params float[] delays)
         {
