@@ -43,6 +43,7 @@ namespace DALDARIO.UI
         // Interne Referenzen
         private ChatSequenceController _chatSequenceController;
         private bool _chatIsOpen = false;
+        private Coroutine _autoHideCoroutine;
 
         // Globale Statisische Variable: Trackt ob irgendein Chat aktiv ist
         public static bool IsAnyChatActive { get; private set; } = false;
@@ -217,10 +218,13 @@ namespace DALDARIO.UI
             // Automatisch ausblenden nach einer bestimmten Zeit
             if (autoHideChatAfterSequence)
             {
-                // Each start launches a new coroutine and none is stopped on close, so a close
-                // then a restart within the wait can let the earlier coroutine close the new chat
-                // early.
-                StartCoroutine(AutoHideChatCoroutine());
+                // A new start replaces the wait of an earlier one and a close stops it, so an
+                // earlier wait never closes a chat opened later.
+                if (_autoHideCoroutine != null)
+                {
+                    StopCoroutine(_autoHideCoroutine);
+                }
+                _autoHideCoroutine = StartCoroutine(AutoHideChatCoroutine());
             }
 
             Debug.Log("Chat-Sequenz gestartet!");
@@ -237,6 +241,13 @@ namespace DALDARIO.UI
             {
                 Debug.LogWarning("ChatPanelController: Chat ist bereits geschlossen!");
                 return;
+            }
+
+            // Stoppe das noch wartende automatische Ausblenden
+            if (_autoHideCoroutine != null)
+            {
+                StopCoroutine(_autoHideCoroutine);
+                _autoHideCoroutine = null;
             }
 
             // Deaktiviere das Chat-Sequence-Objekt

@@ -83,7 +83,7 @@ namespace DALDARIO.UI.Tests
         }
 
         [Fact]
-        public void AutoHide_ClosesAfterSumOfDelaysAtLeastTwoSecondsPlusAutoHideDelay()
+        public void AutoHide_ClosesAfterSumOfDelaysAtLeastTwoSecondsPlusAutoHideDelay_CountedFromTheLastOpen()
         {
             ChatScene longChat = new ChatScene(0f, 1f, 1.5f);
             ChatScene shortChat = new ChatScene(0f, 0.25f, 0.25f);
@@ -105,6 +105,15 @@ namespace DALDARIO.UI.Tests
             PlayerLoop.Advance(0.01f);
             Assert.False(longChat.panel.IsChatOpen());
             Assert.True(longChat.home.activeSelf);
+
+            longChat.chatButton.Click();
+            PlayerLoop.Advance(1f);
+            longChat.closeButton.Click();
+            longChat.chatButton.Click();
+            PlayerLoop.Advance(3.49f);
+            Assert.True(longChat.panel.IsChatOpen());
+            PlayerLoop.Advance(0.01f);
+            Assert.False(longChat.panel.IsChatOpen());
         }
 
         [Fact]
