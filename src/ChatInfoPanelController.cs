@@ -373,9 +373,9 @@ namespace DALDARIO.UI
             if (mapping?.chatSequenceController != null && mapping.chatSequenceController.IsRunning)
             {
                 mapping.chatSequenceController.StopSequence();
-                // panelRoot.name is only reached when a mapping was found, so a null panelRoot
-                // that matches no entry never gets here.
-                Debug.Log($"Chat für Panel {panelRoot.name} manuell pausiert");
+                // A null panelRoot matches an entry without panel root, so the name is read
+                // null-safe.
+                Debug.Log($"Chat für Panel {panelRoot?.name} manuell pausiert");
             }
         }
 
@@ -388,7 +388,7 @@ namespace DALDARIO.UI
             if (mapping?.chatSequenceController != null)
             {
                 mapping.chatSequenceController.StartSequence();
-                Debug.Log($"Chat für Panel {panelRoot.name} manuell fortgesetzt");
+                Debug.Log($"Chat für Panel {panelRoot?.name} manuell fortgesetzt");
             }
         }
 
