@@ -185,7 +185,7 @@ namespace DALDARIO.UI
             if (enablePanelSwitching)
             {
                 // The double-open guard only applies with panel switching; otherwise repeated
-                // starts re-run the steps below, including another auto-hide coroutine.
+                // starts re-run the steps below, which restart the auto-hide wait.
                 if (_chatIsOpen)
                 {
                     Debug.LogWarning("ChatPanelController: Chat ist bereits geöffnet!");
@@ -200,8 +200,9 @@ namespace DALDARIO.UI
 
                 // Aktiviere die konfigurierten Objekte
                 SetObjectsInListActive(true);
-                _chatIsOpen = true;
             }
+
+            _chatIsOpen = true;
 
             // Aktiviere das Chat-Sequence-Objekt
             chatSequenceObject.SetActive(true);
@@ -235,8 +236,8 @@ namespace DALDARIO.UI
         /// </summary>
         public void CloseChatSequence()
         {
-            // Without panel switching _chatIsOpen stays false, so this guard never blocks and
-            // closing is always carried out.
+            // The guard only applies with panel switching; without it closing is always carried
+            // out.
             if (enablePanelSwitching && !_chatIsOpen)
             {
                 Debug.LogWarning("ChatPanelController: Chat ist bereits geschlossen!");
@@ -270,9 +271,9 @@ namespace DALDARIO.UI
                 {
                     originalPanel.SetActive(true);
                 }
-
-                _chatIsOpen = false;
             }
+
+            _chatIsOpen = false;
 
             // Reaktiviere den Start-Button
             if (chatButton != null)
